@@ -49,7 +49,7 @@ public class ChatScene : MonoBehaviour
         GeneralFunction.intance.loadingView = true;
 
         // A 405 response still carries a chatId and is treated as "chat already exists", so its
-        // history is loaded. After a 200 the polling loop is never started.
+        // history is loaded, as after a 200, which also starts the polling loop.
         yield return WebSeviceData.intance.createChatWebService(0, string.Empty);
         if (WebSeviceData.networkError || WebSeviceData.createChatData == null)
         {
@@ -60,7 +60,7 @@ public class ChatScene : MonoBehaviour
         if (WebSeviceData.createChatData.StatusCode == 200)
         {
             GameManager.chatId = (int)WebSeviceData.createChatData.GetField("Content").GetField("chatId").n;
-            GeneralFunction.intance.loadingView = false;
+            StartCoroutine(getOldMessage());
         }
         else if (WebSeviceData.createChatData.StatusCode == 405)
         {
@@ -125,10 +125,7 @@ public class ChatScene : MonoBehaviour
                     // own value rather than the last one.
                     wcp.AddChatAndUpdate(false, WebSeviceData.getOldMessageData.GetField("Content").GetField("messageList").list[i].GetField("message").MyStr,string.Empty,null,messageId, delegate {
                         DeleteMsgScript.intance.showConfirmDialog("Are you sure to Delete Message ?", delegate () {
-                            // The bubble is removed right away without waiting for the server
-                            // reply, so a failed delete still hides the message locally.
-                            StartCoroutine(WebSeviceData.intance.DeleteMsg(messageId));
-                           wcp.RemoveChatAndUpdate(messageId);
+                            StartCoroutine(DeleteThisMsg(messageId));
                         });
                     });
                 }
@@ -169,8 +166,7 @@ public class ChatScene : MonoBehaviour
             long messageId = WebSeviceData.sendMessageData.Content.GetField("messageId").i;
             wcp.AddChatAndUpdate(false, msg, string.Empty,null,messageId, delegate {
                 DeleteMsgScript.intance.showConfirmDialog("Are you sure to Delete Message ?", delegate () {
-                    StartCoroutine(WebSeviceData.intance.DeleteMsg(messageId));
-                    wcp.RemoveChatAndUpdate(messageId);
+                    StartCoroutine(DeleteThisMsg(messageId));
                 });
             });
         }
@@ -305,7 +301,7 @@ public class ChatScene : MonoBehaviour
             GeneralFunction.intance.showToast(WebSeviceData.removeMemberFromGroupData.Message, 2.5f);
         }
     }
-    IEnumerator DeleteThisMsg(int msgId)
+    IEnumerator DeleteThisMsg(long msgId)
     {
         yield return WebSeviceData.intance.DeleteMsg(msgId);
         if (WebSeviceData.networkError || WebSeviceData.deleteMsgData == null)
@@ -316,6 +312,7 @@ public class ChatScene : MonoBehaviour
         }
         if (WebSeviceData.deleteMsgData.StatusCode == 200)
         {
+            wcp.RemoveChatAndUpdate(msgId);
         }
         else
         {
