@@ -154,7 +154,8 @@ public class WebSeviceData : MonoBehaviour
             {
                 if (image != null && image.gameObject != null)
                 {
-                    image.sprite = Sprite.Create(request.texture, new Rect(0, 0, request.texture.width, request.texture.height), Vector2.zero);
+                    Texture2D texture = request.texture;
+                    image.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
                 }
             }
             else
@@ -208,11 +209,10 @@ public class WebSeviceData : MonoBehaviour
             dif = Time.time - dif;
             if (request.error == null)
             {
-                Texture2D texture = new Texture2D(request.texture.width, request.texture.height);
+                Texture2D texture = new Texture2D(2, 2);
                 request.LoadImageIntoTexture(texture);
-                Destroy(texture);
 
-                sendSprite(Sprite.Create(request.texture, new Rect(0, 0, request.texture.width, request.texture.height), Vector2.zero));
+                sendSprite(Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero));
             }
             else
             {
@@ -238,11 +238,10 @@ public class WebSeviceData : MonoBehaviour
             dif = Time.time - dif;
             if (request.error == null)
             {
-                Texture2D texture = new Texture2D(request.texture.width, request.texture.height);
+                Texture2D texture = new Texture2D(2, 2);
                 request.LoadImageIntoTexture(texture);
-                Destroy(texture);
 
-                sendTexure(request.texture);
+                sendTexure(texture);
             }
             else
             {
