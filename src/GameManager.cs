@@ -19,7 +19,7 @@ public class GameManager : MonoBehaviour
         }
     }
 
-    public static int OpppnentId
+    public static int OpponentId
     {
         // The default of 0 is returned when nothing has been stored.
         get { return MyEncryptor.GetInt("OpppnentId", 0); }

@@ -65,7 +65,7 @@ public class HomeScene : MonoBehaviour
             row.GetComponentInChildren<TextMeshProUGUI>().text = user.GetField("name").MyStr;
             row.GetComponent<Button>().onClick.AddListener(delegate
             {
-                GameManager.OpppnentId = (int)user.GetField("userId").n;
+                GameManager.OpponentId = (int)user.GetField("userId").n;
                 GameManager.chatTitle = user.GetField("name").MyStr;
                 GameManager.opponentAvatarDetail = user.GetField("avatarDetail").MyStr;
                 GameManager.isFromNewUser = true;

@@ -466,7 +466,7 @@ public class WebSeviceData : MonoBehaviour
         WWWForm form = new WWWForm();
         if (chateType == 0)
         {
-            form.AddField("userId", GameManager.OpppnentId);
+            form.AddField("userId", GameManager.OpponentId);
         }
         form.AddField("chatType", chateType);
         form.AddField("chatName", groupName);

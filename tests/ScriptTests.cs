@@ -9,12 +9,12 @@ public class ScriptTests : AppTest
     [Fact]
     public void GameManagerKeepsTheLoginEncrypted()
     {
-        Assert.Equal((string.Empty, string.Empty, string.Empty, 0), (GameManager.Email, GameManager.Password, GameManager.UserId, GameManager.OpppnentId));
+        Assert.Equal((string.Empty, string.Empty, string.Empty, 0), (GameManager.Email, GameManager.Password, GameManager.UserId, GameManager.OpponentId));
         GameManager.Email = "ann@chat";
         GameManager.Password = "secret";
         GameManager.UserId = "7";
-        GameManager.OpppnentId = 9;
-        Assert.Equal(("ann@chat", "secret", "7", 9), (GameManager.Email, GameManager.Password, GameManager.UserId, GameManager.OpppnentId));
+        GameManager.OpponentId = 9;
+        Assert.Equal(("ann@chat", "secret", "7", 9), (GameManager.Email, GameManager.Password, GameManager.UserId, GameManager.OpponentId));
         foreach ((string key, string value) in new[] { ("Email", "ann@chat"), ("Password", "secret"), ("UserID", "7"), ("OpppnentId", "9") })
             Assert.NotEqual(value, PlayerPrefs.GetString(key, value));
     }
