@@ -139,8 +139,8 @@ public class WebSeviceData : MonoBehaviour
     }
     #endregion
 
-    //Sprite And Image Setter Functios
-    #region Sprite And Image Setter Functios
+    //Sprite And Image Setter Functions
+    #region Sprite And Image Setter Functions
 
     public IEnumerator setImageFromWeb(Image image, string url)
     {
@@ -228,7 +228,7 @@ public class WebSeviceData : MonoBehaviour
         }
     }
 
-    public IEnumerator getTextureFromWeb(Action<Texture2D> sendTexure, string url)
+    public IEnumerator getTextureFromWeb(Action<Texture2D> sendTexture, string url)
     {
         if (!url.Equals(string.Empty))
         {
@@ -241,12 +241,12 @@ public class WebSeviceData : MonoBehaviour
                 Texture2D texture = new Texture2D(2, 2);
                 request.LoadImageIntoTexture(texture);
 
-                sendTexure(texture);
+                sendTexture(texture);
             }
             else
             {
                 print(request.error + url);
-                sendTexure(GeneralFunction.intance.blankSprite.texture);
+                sendTexture(GeneralFunction.intance.blankSprite.texture);
             }
             request.Dispose();
         }
@@ -461,14 +461,14 @@ public class WebSeviceData : MonoBehaviour
     }
 
     private string createChatURL { get { return baseURL + "createChat"; } }
-    public IEnumerator createChatWebService(int chateType = 0, string groupName = "")
+    public IEnumerator createChatWebService(int chatType = 0, string groupName = "")
     {
         WWWForm form = new WWWForm();
-        if (chateType == 0)
+        if (chatType == 0)
         {
             form.AddField("userId", GameManager.OpponentId);
         }
-        form.AddField("chatType", chateType);
+        form.AddField("chatType", chatType);
         form.AddField("chatName", groupName);
 
         WWW request = new WWW(createChatURL, form.data, header);
@@ -657,14 +657,14 @@ public class WebSeviceData : MonoBehaviour
         request.Dispose();
     }
 
-    private string deleteMsgDatapUrl { get { return baseURL + "deleteMessage"; } }
+    private string deleteMsgUrl { get { return baseURL + "deleteMessage"; } }
     public IEnumerator DeleteMsg(long msgId)
     {
         WWWForm form = new WWWForm();
 
         form.AddField("messageId", msgId.ToString());
 
-        WWW request = new WWW(deleteMsgDatapUrl, form.data, header);
+        WWW request = new WWW(deleteMsgUrl, form.data, header);
         networkError = false;
 
         float dif = Time.time;
@@ -687,7 +687,7 @@ public class WebSeviceData : MonoBehaviour
     #endregion
 
     // Debugging
-    #region Debqgging
+    #region Debugging
 
     void PrintWWWLog(WWW request, WWWForm form, float loadtime = 0)
     {
