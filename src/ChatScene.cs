@@ -263,7 +263,7 @@ public class ChatScene : MonoBehaviour
                     {
                         print(WebSeviceData.chatListData.GetField("Content").list[i].GetField("member").list[j].GetField("name").MyStr);
                         GameObject g = Instantiate(memberPrefab, memberContent);
-                        g.GetComponentInChildren<ConversationScript>().name.text = "" + WebSeviceData.chatListData.GetField("Content").list[i].GetField("member").list[j].GetField("name").MyStr;
+                        g.GetComponentInChildren<ConversationScript>().name.text = WebSeviceData.chatListData.GetField("Content").list[i].GetField("member").list[j].GetField("name").MyStr;
                         g.GetComponentInChildren<ConversationScript>().groupIcon.gameObject.SetActive(false);
                         g.GetComponentInChildren<ConversationScript>().chatMsgCounter.SetActive(false);
                         g.GetComponentInChildren<ConversationScript>().opponentAvatarDetail = WebSeviceData.chatListData.GetField("Content").list[i].GetField("member").list[j].GetField("avatarDetail").MyStr;

@@ -106,7 +106,7 @@ public class GameManager : MonoBehaviour
     }
     public static void setAnalyticsUserID()
     {
-        Analytics.SetUserId(""+UserId);
+        Analytics.SetUserId(UserId);
     }
     /// <summary>
     /// Any value other than 1 is reported as Female.

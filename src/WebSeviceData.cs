@@ -147,9 +147,7 @@ public class WebSeviceData : MonoBehaviour
         if (!url.Equals(String.Empty))
         {
             WWW request = new WWW(url.Replace("\\", string.Empty));
-            float dif = Time.time;
             yield return request;
-            dif = Time.time - dif;
             if (request.error == null)
             {
                 if (image != null && image.gameObject != null)
@@ -176,9 +174,7 @@ public class WebSeviceData : MonoBehaviour
         if (!url.Equals(String.Empty))
         {
             WWW request = new WWW(url.Replace("\\", string.Empty));
-            float dif = Time.time;
             yield return request;
-            dif = Time.time - dif;
             if (request.error == null)
             {
                 if (image != null && image.gameObject != null)
@@ -204,9 +200,7 @@ public class WebSeviceData : MonoBehaviour
         if (!url.Equals(String.Empty))
         {
             WWW request = new WWW(url.Replace("\\", string.Empty));
-            float dif = Time.time;
             yield return request;
-            dif = Time.time - dif;
             if (request.error == null)
             {
                 Texture2D texture = new Texture2D(2, 2);
@@ -233,9 +227,7 @@ public class WebSeviceData : MonoBehaviour
         if (!url.Equals(string.Empty))
         {
             WWW request = new WWW(url.Replace("\\", string.Empty));
-            float dif = Time.time;
             yield return request;
-            dif = Time.time - dif;
             if (request.error == null)
             {
                 Texture2D texture = new Texture2D(2, 2);
@@ -558,9 +550,7 @@ public class WebSeviceData : MonoBehaviour
         WWW request = new WWW(getMessageURL, form.data, header);
         networkError = false;
 
-        float dif = Time.time;
         yield return request;
-        dif = Time.time - dif;
 
         if (request.error == null)
         {
